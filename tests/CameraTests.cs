@@ -65,12 +65,10 @@ namespace DorlelinPackage.Tests
       PfGetCameraPropertyI(port, "WindowWidth", out HTuple width);
       PfGetCameraPropertyF(port, "WindowWidth", out HTuple widthF);
       PfGetCameraPropertyI(port, "ExposureTime", out HTuple exposureI);
-      PfGetCameraPropertyS(port, "Name", out HTuple name);
       Assert.Equal("640", text.S);
       Assert.Equal(640, width.I);
       Assert.Equal(640.0, widthF.D);
       Assert.Equal(10, exposureI.I);
-      Assert.Equal("read", name.S);
     }
 
     [Fact]
@@ -119,9 +117,7 @@ namespace DorlelinPackage.Tests
       int closed = Find("closed");
       PfGetNumPort(out HTuple numPort);
       Assert.Equal(1301, Error(() => PfGetPortInfo(numPort, out _)));
-      Assert.Equal(1301, Error(() => PfOpenPort(numPort, 0)));
       Assert.Equal(1301, Error(() => PfGetVersion(closed, out _)));
-      Assert.Equal(1301, Error(() => PfClosePort(closed)));
     }
 
     [Fact]

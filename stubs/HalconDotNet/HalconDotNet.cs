@@ -26,7 +26,6 @@ namespace HalconDotNet
     public static implicit operator HTuple(double value) => new HTuple(value);
     public static implicit operator HTuple(string value) => new HTuple(value);
 
-    public int Length => values.Length;
     public object this[int index] => values[index];
     public int I => (int)values[0];
     public double D => (double)values[0];
@@ -106,14 +105,9 @@ namespace HalconDotNet
   /* One call of an operator: inputs and outputs by parameter number. */
   internal class Call
   {
-    public readonly int Operator;
+    public int Operator;
     public readonly HObject[] InObjects = new HObject[3], OutObjects = new HObject[3];
     public readonly HTuple[] InControls = new HTuple[3], OutControls = new HTuple[3];
-
-    public Call(int op)
-    {
-      Operator = op;
-    }
   }
 
   public static class HalconAPI
@@ -127,7 +121,7 @@ namespace HalconDotNet
     /* The package's operators, in the order of the wrapper's localProcIndex. */
     private static readonly Action<Call>[] package =
     {
-      Unavailable, Unavailable, Unavailable,
+      Images.DetectLaserLine, Images.PfDrDemodColor, Images.PfDrDemod,
       Camera.PfGetCameraPropertyS, Camera.PfGetCameraProperty, Camera.PfGetCameraProperty,
       Camera.PfSetCameraProperty, Camera.PfInitUsb, Camera.PfClosePort, Camera.PfOpenPort,
       Camera.PfGetPropertyInfo, Camera.PfGetNumProperties, Camera.PfGetPortInfo,
@@ -143,16 +137,11 @@ namespace HalconDotNet
       HDorlelinPackageSetOffset(packageOffset);
     }
 
-    private static void Unavailable(Call call)
-    {
-      throw new HOperatorException(5, "not available in this stand-in");
-    }
-
     internal static Call GetCall(IntPtr proc) => (Call)GCHandle.FromIntPtr(proc).Target;
 
     public static IntPtr PreCall(int procIndex)
     {
-      return GCHandle.ToIntPtr(GCHandle.Alloc(new Call(procIndex)));
+      return GCHandle.ToIntPtr(GCHandle.Alloc(new Call { Operator = procIndex }));
     }
 
     public static void Store(IntPtr proc, int parIndex, HObject inObject)
